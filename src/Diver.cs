@@ -271,6 +271,7 @@ public class Diver : MonoBehaviour
 
     void OnDestroy()
     {
+        Messenger.RemoveListener<bool>( "AdvancedModeSet", OnAdvancedModeSet );
         Messenger.RemoveListener<DiveMananger.Performance>( "DiveReady", OnDiveReady );
         Messenger.RemoveListener( "GameCompleted", OnGameComplete );
         Messenger.RemoveListener( "GameStarted", OnGameStarted );
