@@ -510,8 +510,7 @@ public class Diver : MonoBehaviour
 
             for (int i = 0; i < ragdollParts.Length; ++i)
             {
-                Rigidbody part = ragdollParts[i];
-                part.isKinematic = false;
+                ragdollParts[i].isKinematic = false;
             }
 
             SoundPlayer.PlayHitSound(c.impactForceSum.magnitude);
