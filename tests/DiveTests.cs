@@ -5,7 +5,7 @@ using Xunit;
 
 // The scripts share static state, so the tests stay in one class, which xunit runs one at a time.
 // Each builds the example's scene, drives it as the example does, and ends it.
-public class JobTests : IDisposable {
+public class DiveTests : IDisposable {
 	static readonly string[] Names = { "DiveStarted", "TuckStarting", "TuckEnding", "PikeStarting", "PikeEnding",
 		"DivePositionStarting", "FeetFirstStarting", "DiveCompleted", "GameCompleted" };
 	readonly List<Action> recorders = new List<Action>();
@@ -13,7 +13,7 @@ public class JobTests : IDisposable {
 	readonly List<Diver.DiveScore> scores = new List<Diver.DiveScore>();
 	readonly Diver diver;
 
-	public JobTests () {
+	public DiveTests () {
 		foreach (string name in Names) {
 			recorders.Add(() => events.Add(name));
 			Messenger.AddListener(name, recorders[recorders.Count - 1]);
